@@ -58,6 +58,7 @@ namespace AutoProgress
             set
             {
                 maxVal = value;
+                this.Invalidate();
             }
         }
 
@@ -70,6 +71,7 @@ namespace AutoProgress
             set
             {
                 ProgressBackColorPercentage = value;
+                this.Invalidate();
             }
         }
 
@@ -82,6 +84,7 @@ namespace AutoProgress
             set
             {
                 fixedProgressColor = value;
+                this.Invalidate();
             }
         }
 
@@ -94,6 +97,7 @@ namespace AutoProgress
             set 
             {
                 drawProgressCaption = value; 
+                this.Invalidate();
             }
         }
 
