@@ -124,8 +124,8 @@ namespace AutoProgress
             // exceeds Max.
             if (currentValue > maxVal) currentValue = maxVal;
             // Fraction of Max reached so far; with Max 200 and currentValue 50, p is 0.25, giving
-            // 25 percent and a quarter of the width.
-            double p = currentValue / maxVal;
+            // 25 percent and a quarter of the width. A Max of zero draws an empty bar.
+            double p = maxVal == 0 ? 0 : currentValue / maxVal;
             int per = System.Convert.ToInt32((p) * 100);
             int progressWidth = System.Convert.ToInt32(p * this.Width);
             int x = 2, y = 2, R, G, B;
@@ -133,10 +133,10 @@ namespace AutoProgress
             if (fixedProgressColor)
             {
                 // Fixed mode darkens the Control colour by BackColorPercentage; the default 0.25
-                // keeps a quarter of each channel, and values above 1 can exceed 255.
-                R = System.Convert.ToInt32(SystemColors.Control.R * ProgressBackColorPercentage);
-                G = System.Convert.ToInt32(SystemColors.Control.G * ProgressBackColorPercentage);
-                B = System.Convert.ToInt32(SystemColors.Control.B * ProgressBackColorPercentage);
+                // keeps a quarter of each channel, and values above 1 lighten it, each channel at most 255.
+                R = Math.Min(255, System.Convert.ToInt32(SystemColors.Control.R * ProgressBackColorPercentage));
+                G = Math.Min(255, System.Convert.ToInt32(SystemColors.Control.G * ProgressBackColorPercentage));
+                B = Math.Min(255, System.Convert.ToInt32(SystemColors.Control.B * ProgressBackColorPercentage));
             }
             else
             {
@@ -148,16 +148,18 @@ namespace AutoProgress
             }
             // Leaves a two pixel margin at both ends of the fill.
             int width = progressWidth - x * 2;
-            System.Drawing.SolidBrush b = new SolidBrush(Color.FromArgb(R, G, B));
-            if (progressWidth > 0) e.Graphics.FillRectangle(b, x, y, width, this.Height - (y * 2));
-            e.Graphics.DrawRectangle(new System.Drawing.Pen(SystemBrushes.ControlDarkDark), 0, 0, this.Width - 1, this.Height-1);
+            using (System.Drawing.SolidBrush b = new SolidBrush(Color.FromArgb(R, G, B)))
+                if (progressWidth > 0) e.Graphics.FillRectangle(b, x, y, width, this.Height - (y * 2));
+            using (System.Drawing.Pen pen = new System.Drawing.Pen(SystemBrushes.ControlDarkDark))
+                e.Graphics.DrawRectangle(pen, 0, 0, this.Width - 1, this.Height-1);
             if (drawProgressCaption)
             {
                 float fs = System.Convert.ToSingle(this.Font.Size - 0.5);
                 // The caption is drawn only when the fill is wider than about three characters and
                 // below 100 percent, right-aligned inside the fill.
                 if (width > this.Font.Size * 3 && per<100)
-                    e.Graphics.DrawString(per.ToString() + "%", new System.Drawing.Font(this.Font.Name, fs), SystemBrushes.HighlightText, width - ((this.Font.Size * 3f) + 1), y-1);
+                    using (System.Drawing.Font font = new System.Drawing.Font(this.Font.Name, fs))
+                        e.Graphics.DrawString(per.ToString() + "%", font, SystemBrushes.HighlightText, width - ((this.Font.Size * 3f) + 1), y-1);
             }
 
         }

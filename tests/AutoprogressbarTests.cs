@@ -86,6 +86,10 @@ namespace AutoProgress.Tests
                 var ticks = DateTime.UtcNow.AddSeconds(0.5);
                 while (DateTime.UtcNow < ticks) Application.DoEvents();
                 Assert.Equal(196, FillWidth(bar));
+
+                // A Max of zero, before the total is known, paints an empty bar.
+                bar.Max = 0;
+                Assert.Equal(0, FillWidth(bar));
             }
         }
 
@@ -103,6 +107,8 @@ namespace AutoProgress.Tests
                 Assert.Equal(Scale(SystemColors.Control, 0.25).ToArgb(), fill().ToArgb());
                 AssertRepaints(bar, () => bar.BackColorPercentage = 0.5);
                 Assert.Equal(Scale(SystemColors.Control, 0.5).ToArgb(), fill().ToArgb());
+                bar.BackColorPercentage = 2;
+                Assert.Equal(Color.White.ToArgb(), fill().ToArgb());
             }
         }
 
