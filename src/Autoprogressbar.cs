@@ -126,7 +126,7 @@ namespace AutoProgress
             // Fraction of Max reached so far; with Max 200 and currentValue 50, p is 0.25, giving
             // 25 percent and a quarter of the width. A Max of zero draws an empty bar.
             double p = maxVal == 0 ? 0 : currentValue / maxVal;
-            int per = System.Convert.ToInt32((p) * 100);
+            int per = System.Convert.ToInt32(p * 100);
             int progressWidth = System.Convert.ToInt32(p * this.Width);
             int x = 2, y = 2, R, G, B;
             
